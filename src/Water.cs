@@ -75,6 +75,11 @@ public class Water : MonoBehaviour {
 		positionOffset = transform.position;
 	}
 
+	void Update () {
+		sampleVector += scrollVector * Time.deltaTime;
+		IterateWaves ();
+	}
+
 	public void UpdateMesh (Mesh newMesh) {
 		// Marked dynamic because its vertices are rewritten whenever the waves update.
 		newMesh.MarkDynamic ();
