@@ -46,10 +46,11 @@ public static class Prefabs {
 		return s;
 	}
 
-	/// <summary>A part's root: SerializablePart, a kinematic body, a joint, a box collider and its model.</summary>
+	/// <summary>A part's root: SerializablePart, a kinematic body, a joint, a box collider and its model.
+	/// It stays on Default, off the placing ray's layers, so a held copy is never hit by the ray that
+	/// places it; PartPlacer puts it on PlacedPart once placed.</summary>
 	static GameObject Part(string name, Vector3 size, Vector3 center, float mass, params Vector3[] attachmentPoints) {
 		GameObject g = new GameObject(name);
-		g.layer = LayerMask.NameToLayer("PlacedPart");
 		g.AddComponent<MeshFilter>().sharedMesh = Cube(size, center);
 		g.AddComponent<MeshRenderer>().sharedMaterial = defaultMaterial;
 		BoxCollider box = g.AddComponent<BoxCollider>();
