@@ -164,16 +164,18 @@ public static class Scenes {
 	}
 
 	static void SettingsMenu() {
+		// The fields are made first, outside the menu, so their mirrors wake before the menu's
+		// Awake moves the sliders to the saved values.
+		GameObject[] fields = { new GameObject("Mouse Sensitivity Field", typeof(RectTransform)), new GameObject("Zoom Sensitivity Field", typeof(RectTransform)) };
 		CanvasGroup group = Group("BuildMenu", 0);
 		BuildMenuController menu = group.gameObject.AddComponent<BuildMenuController>();
 		menu.quitGroup = Group("QuitButton", 1);
 		menu.mouseSlider = Slider("Mouse Sensitivity", MouseSensitivity.minMouse, MouseSensitivity.maxMouse, 200, group.transform);
 		menu.zoomSlider = Slider("Zoom Sensitivity", MouseSensitivity.minZoom, MouseSensitivity.maxZoom, 100, group.transform);
-		foreach (Slider slider in new Slider[] { menu.mouseSlider, menu.zoomSlider }) {
-			GameObject field = new GameObject(slider.name + " Field", typeof(RectTransform));
-			field.transform.parent = group.transform;
-			InputField input = field.AddComponent<InputField>();
-			InputFieldSliderMirror mirror = field.AddComponent<InputFieldSliderMirror>();
+		for (int i = 0; i < fields.Length; i++) {
+			Slider slider = i == 0 ? menu.mouseSlider : menu.zoomSlider;
+			InputField input = fields[i].AddComponent<InputField>();
+			InputFieldSliderMirror mirror = fields[i].AddComponent<InputFieldSliderMirror>();
 			mirror.slider = slider;
 			slider.onValueChanged.AddListener(mirror.SliderValueChanged);
 			slider.onValueChanged.AddListener(v => menu.ChangeSensitivity());
