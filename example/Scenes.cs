@@ -189,7 +189,8 @@ public static class Scenes {
 	}
 
 	static void Fly() {
-		GameObject pig = Pig(Vector3.zero);
+		// Where the Build scene has its pig, so the saved world positions keep the craft's shape; the spawn point moves it in Start.
+		GameObject pig = Pig(new Vector3(0, 2f, 0));
 		CraftSerializer craft = pig.AddComponent<CraftSerializer>();
 		craft.deserializeOnStart = true;
 		craft.adjustHeight = true;

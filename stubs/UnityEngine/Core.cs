@@ -405,12 +405,13 @@ namespace UnityEngine {
 
 		static GameObject CopyObjects(GameObject source, Dictionary<Object, Object> map) {
 			GameObject copy = new GameObject(source.name, true) { tag = source.tag, layer = source.layer };
-			if (!source.activeSelf) copy.SetActive(false);
 			map[source] = copy;
 			foreach (Component c in source.components) {
 				if (c.destroyed) continue;
 				map[c] = copy.AttachNew(c.GetType());
 			}
+			// After its Transform is attached: an inactive object's activity reads its transform.
+			if (!source.activeSelf) copy.SetActive(false);
 			PlayerLoop.objects.Add(copy);
 			foreach (Transform child in source.transform.children) {
 				GameObject childCopy = CopyObjects(child.gameObject, map);
