@@ -234,7 +234,6 @@ public static class Scenes {
 		heightMap.seed = 7;
 		heightMap.mapWidth = 65;
 		heightMap.smoothing = 0.2f;
-		heightMap.erosion = 0.2f;
 		heightMap.prominence = 0.2f;
 
 		GameObject land = new GameObject("Terrain");

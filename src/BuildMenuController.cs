@@ -13,14 +13,19 @@ public class BuildMenuController : MonoBehaviour
 	{
 		group = GetComponent<CanvasGroup>();
 		
+		// Both saved values are read before either slider moves, since a slider's change event
+		// saves both sliders.
+		float mouse = MouseSensitivity.MouseValue;
+		float zoom = MouseSensitivity.ZoomValue;
+		
 		// Slider ranges set the limits for sensitivity values the user can pick.
 		mouseSlider.minValue = 50;
 		mouseSlider.maxValue = 1000;
-		mouseSlider.value = MouseSensitivity.MouseValue;
+		mouseSlider.value = mouse;
 		
 		zoomSlider.minValue = 25;
 		zoomSlider.maxValue = 500;
-		zoomSlider.value = MouseSensitivity.ZoomValue;
+		zoomSlider.value = zoom;
 		
 		// Quitting does nothing in the web player or editor, so the button is hidden and made
 		// unclickable there.

@@ -417,6 +417,12 @@ public class CraftSerializer : MonoBehaviour {
 		List<GameObject> objList = new List<GameObject>();
 		foreach ( Transform child in transform ) {
 			objList.Add(child.gameObject);
+			// Parts placed on the pig's model sit under it, so they are cleared as well.
+			if ( child.tag == "Pig" ) {
+				foreach ( Transform part in child ) {
+					objList.Add(part.gameObject);
+				}
+			}
 		}
 		
 		for (int i = 0; i < objList.Count; i++) {
