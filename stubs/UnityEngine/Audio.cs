@@ -32,27 +32,22 @@ namespace UnityEngine {
 
 		public void Play() { PlayDelayed(0f); }
 		public void PlayDelayed(float delay) { playing = true; startTime = Time.time + delay; }
-		public void Stop() { playing = false; }
 
 		internal override void EngineAwake() { if (playOnAwake && clip != null) Play(); }
 	}
 
 	public class AudioListener : Behaviour {
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public class ParticleSystem : Component {
 		public float startLifetime = 5f;
 		public float startSize = 1f;
-		public float startSpeed = 5f;
-		public bool loop = true;
 		public bool playOnAwake = true;
 		[NonSerialized] bool playing;
 		[NonSerialized] readonly List<float> deaths = new List<float>();
 
 		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
 		/// <summary>Emitted particles still within the lifetime they were given.</summary>
 		public int particleCount {
 			get { deaths.RemoveAll(d => d <= Time.time); return deaths.Count; }

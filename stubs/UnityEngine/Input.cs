@@ -27,10 +27,8 @@ namespace UnityEngine {
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !before.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && before.Contains(key); }
 		public static bool GetMouseButton(int button) { return buttons[button]; }
 		public static bool GetMouseButtonDown(int button) { return buttons[button] && !buttonsBefore[button]; }
-		public static bool GetMouseButtonUp(int button) { return !buttons[button] && buttonsBefore[button]; }
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
 
 		// The host's side.
@@ -70,10 +68,8 @@ namespace UnityEngine {
 			return Values.TryGetValue(key, out string[] v) && v[0] == type ? v[1] : null;
 		}
 
-		public static void SetInt(string key, int value) { Values[key] = new[] { "int", value.ToString(System.Globalization.CultureInfo.InvariantCulture) }; }
 		public static void SetFloat(string key, float value) { Values[key] = new[] { "float", value.ToString("R", System.Globalization.CultureInfo.InvariantCulture) }; }
 		public static void SetString(string key, string value) { Values[key] = new[] { "string", value }; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) {
 			string v = Get(key, "int");
 			return v == null ? defaultValue : int.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
@@ -85,9 +81,7 @@ namespace UnityEngine {
 		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, "string") ?? defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void Save() { File.WriteAllText(path, JsonSerializer.Serialize(Values)); }
 		/// <summary>Forgets what is in memory, so the next use reads the file again, as a new run would.</summary>
 		public static void Reload() { values = null; }
@@ -109,7 +103,6 @@ namespace UnityEngine {
 			if (string.IsNullOrEmpty(layerName)) return -1;
 			return Array.IndexOf(names, layerName);
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 		public static int GetMask(params string[] layerNames) {
 			int mask = 0;
 			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }

@@ -5,24 +5,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Acceleration, Impulse }
 
 	public class Rigidbody : Component {
 		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		[NonSerialized] internal Vector3 force, impulse;
 		[NonSerialized] internal Vector3 contactVelocity;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddForce(Vector3 f, ForceMode mode) {
 			switch (mode) {
 				case ForceMode.Force: force += f; break;
@@ -33,7 +29,6 @@ namespace UnityEngine {
 		}
 		/// <summary>No rotation is simulated, so the force acts on the body as a whole.</summary>
 		public void AddForceAtPosition(Vector3 f, Vector3 worldPosition) { AddForce(f, ForceMode.Force); }
-		public void AddForceAtPosition(Vector3 f, Vector3 worldPosition, ForceMode mode) { AddForce(f, mode); }
 		/// <summary>Pushes away from the centre, falling off linearly to nothing at the radius.</summary>
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) {
 			AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force);
@@ -80,16 +75,9 @@ namespace UnityEngine {
 		public override Bounds bounds { get { return TransformBounds(transform.localToWorldMatrix, new Bounds(center, size)); } }
 	}
 
-	public class SphereCollider : Collider {
-		public Vector3 center;
-		public float radius = 0.5f;
-		public override Bounds bounds { get { return TransformBounds(transform.localToWorldMatrix, new Bounds(center, Vector3.one * radius * 2)); } }
-	}
-
 	/// <summary>Collides as the box around its mesh.</summary>
 	public class MeshCollider : Collider {
 		public Mesh sharedMesh;
-		public bool convex;
 		public override Bounds bounds {
 			get { return sharedMesh == null ? base.bounds : TransformBounds(transform.localToWorldMatrix, sharedMesh.bounds); }
 		}
@@ -98,8 +86,6 @@ namespace UnityEngine {
 	public class WheelCollider : Collider {
 		public Vector3 center;
 		public float radius = 0.5f;
-		public float suspensionDistance = 0.3f;
-		public float motorTorque;
 		public float brakeTorque;
 
 		/// <summary>Revolutions per minute that rolling at its body's speed along the wheel's forward gives.</summary>
@@ -117,9 +103,7 @@ namespace UnityEngine {
 	public class Joint : Component {
 		public Rigidbody connectedBody;
 		public Vector3 anchor;
-		public Vector3 connectedAnchor;
 		public bool autoConfigureConnectedAnchor = true;
-		public float breakForce = Mathf.Infinity;
 	}
 
 	public class FixedJoint : Joint { }
@@ -133,16 +117,12 @@ namespace UnityEngine {
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public class Collision {
 		public Vector3 relativeVelocity;
 		public Rigidbody rigidbody;
 		public Collider collider;
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public static class Physics {
@@ -183,9 +163,6 @@ namespace UnityEngine {
 				}
 			}
 			return hit;
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) {
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 		}
 
 		static Vector3 FaceNormal(Bounds b, Vector3 p) {

@@ -40,7 +40,6 @@ namespace UnityEngine {
 		}
 
 		internal static int SceneIndex(string name) { return scenes.FindIndex(s => s.Key == name); }
-		internal static int SceneCount { get { return scenes.Count; } }
 		internal static void RequestLoad(int index) {
 			if (index < 0 || index >= scenes.Count) { Debug.LogError("Scene " + index + " couldn't be loaded"); return; }
 			pendingScene = index;
@@ -285,10 +284,8 @@ namespace UnityEngine {
 	public static class Application {
 		public static bool isEditor { get { return false; } }
 		public static bool isWebPlayer { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static int loadedLevel { get { return PlayerLoop.loadedLevel; } }
 		public static string loadedLevelName { get { return PlayerLoop.loadedLevelName; } }
-		public static int levelCount { get { return PlayerLoop.SceneCount; } }
 
 		/// <summary>Loads the scene at the end of the frame, destroying the current one.</summary>
 		public static void LoadLevel(string name) {
@@ -307,16 +304,12 @@ namespace UnityEngine {
 		public static float fixedDeltaTime { get { return deltaTime; } set { deltaTime = value; } }
 		public static float time;
 		public static int frameCount;
-		public static float timeScale = 1f;
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 	}
 
 	public static class Debug {
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 	}
 
 	public static class Resources {

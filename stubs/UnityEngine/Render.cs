@@ -7,7 +7,6 @@ namespace UnityEngine {
 
 	public struct CombineInstance {
 		public Mesh mesh;
-		public int subMeshIndex;
 		public Matrix4x4 transform;
 	}
 
@@ -56,7 +55,6 @@ namespace UnityEngine {
 			m_Normals = n;
 		}
 
-		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
 		/// <summary>Appends every mesh into this one, moved by its matrix when useMatrices is set.</summary>
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices) {
 			List<Vector3> verts = new List<Vector3>(), normals = new List<Vector3>();
@@ -88,13 +86,9 @@ namespace UnityEngine {
 	}
 
 	public class Renderer : Component {
-		[SerializeField] bool m_Enabled = true;
 		public Material sharedMaterial;
 		public bool castShadows = true;
 		public bool receiveShadows = true;
-
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
 		/// <summary>The world box around the mesh of this object's MeshFilter.</summary>
 		public Bounds bounds {
@@ -117,9 +111,7 @@ namespace UnityEngine {
 		public Shader shader;
 
 		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
-		public Material(Material source) { shader = source.shader; name = source.name; foreach (var c in source.colors) colors[c.Key] = c.Value; }
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
 		public Color GetColor(string propertyName) { return colors.TryGetValue(propertyName, out Color c) ? c : Color.white; }
 	}
@@ -167,8 +159,6 @@ namespace UnityEngine {
 
 	public class Camera : Behaviour {
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>The enabled camera tagged MainCamera.</summary>
@@ -207,7 +197,6 @@ namespace UnityEngine {
 	}
 
 	public static class Gizmos {
-		public static Color color;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Events {
 	public class UnityEvent<T> {
 		readonly List<Action<T>> listeners = new List<Action<T>>();
 		public void AddListener(Action<T> call) { listeners.Add(call); }
-		public void RemoveListener(Action<T> call) { listeners.Remove(call); }
 		public void Invoke(T arg) { foreach (Action<T> a in listeners.ToArray()) a(arg); }
 	}
 }
@@ -24,19 +23,13 @@ namespace UnityEngine.UI {
 	using UnityEngine.Events;
 
 	public class Graphic : Behaviour {
-		public Color color = Color.white;
 	}
 
 	public class Text : Graphic {
 		public string text = "";
 	}
 
-	public class Image : Graphic {
-		public Sprite sprite;
-	}
-
 	public class Selectable : Behaviour {
-		public bool interactable = true;
 	}
 
 	/// <summary>Keeps value within minValue..maxValue; a change of value raises onValueChanged.</summary>
@@ -83,12 +76,9 @@ namespace UnityEngine.UI {
 
 namespace UnityEngine.EventSystems {
 	public class BaseEventData {
-		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData {
-		public Vector2 position;
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 
 	public interface IEventSystemHandler { }
