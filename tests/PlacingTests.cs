@@ -175,7 +175,7 @@ public class PlacingTests : Play {
 		Point(0, 0, 1.5f);
 		Player.Click();
 		Assert.Null(wing.symmetryPartner);
-		Assert.Equal(1, model.GetComponentsInChildren<SerializablePart>().Length);
+		Assert.Single(model.GetComponentsInChildren<SerializablePart>());
 	}
 
 	[Fact]
