@@ -34,6 +34,17 @@ public static class Scenes {
 		return pig;
 	}
 
+	/// <summary>The camera tagged MainCamera, distance behind its rig, looking along the rig's forward.</summary>
+	static GameObject MainCamera(Transform rig, float distance) {
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.transform.parent = rig;
+		cam.transform.localPosition = new Vector3(0, 0, -distance);
+		cam.transform.localRotation = Quaternion.identity;
+		cam.AddComponent<Camera>();
+		return cam;
+	}
+
 	static PartsDirectory Directory() {
 		PartsDirectory directory = new GameObject("PartsDirectory").AddComponent<PartsDirectory>();
 		directory.parts = Prefabs.Parts();
@@ -86,12 +97,7 @@ public static class Scenes {
 		rig.transform.position = pig.transform.position;
 		rig.transform.rotation = Quaternion.Euler(25f, 215f, 0);
 		rig.AddComponent<BuildCameraController>().translationSpeed = 10f;
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.parent = rig.transform;
-		cam.transform.localPosition = new Vector3(0, 0, -15f);
-		cam.transform.localRotation = Quaternion.identity;
-		cam.AddComponent<Camera>();
+		MainCamera(rig.transform, 15f);
 
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -218,12 +224,7 @@ public static class Scenes {
 		FlyCameraController follow = rig.AddComponent<FlyCameraController>();
 		follow.followTransform = pig.transform;
 		follow.targetLayers = Physics.DefaultRaycastLayers;
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.transform.parent = rig.transform;
-		cam.transform.localPosition = new Vector3(0, 0, -20f);
-		cam.transform.localRotation = Quaternion.identity;
-		cam.AddComponent<Camera>();
+		GameObject cam = MainCamera(rig.transform, 20f);
 		cam.AddComponent<Rigidbody>().isKinematic = true;
 		cam.AddComponent<BoxCollider>();
 		cam.AddComponent<ObscureCameraInsideCloud>().group = Group("CloudCover", 0);
