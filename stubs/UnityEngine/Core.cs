@@ -217,19 +217,12 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Coroutine : YieldInstruction {
+	public class Coroutine {
 		internal IEnumerator routine;
 		internal bool done;
 		internal int startFrame;
-		internal object waitingFor;
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction {
-		internal float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
 
 	public class MonoBehaviour : Behaviour {
 		[NonSerialized] internal List<Coroutine> coroutines = new List<Coroutine>();

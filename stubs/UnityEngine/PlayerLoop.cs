@@ -124,21 +124,13 @@ namespace UnityEngine {
 		}
 
 		internal static void Advance(MonoBehaviour owner, Coroutine co) {
-			if (co.waitingFor is WaitForSeconds w) {
-				if (Time.time < w.seconds) return;
-			} else if (co.waitingFor is Coroutine inner && !inner.done) return;
-			co.waitingFor = null;
 			bool more;
 			try { more = co.routine.MoveNext(); }
 			catch (Exception e) { LogException(e); more = false; }
 			if (!more) {
 				co.done = true;
 				owner.coroutines.Remove(co);
-				return;
 			}
-			object y = co.routine.Current;
-			if (y is WaitForSeconds ws) co.waitingFor = new WaitForSeconds(Time.time + ws.seconds);
-			else co.waitingFor = y;
 		}
 
 		internal static bool Send(Component target, string message, object arg) {
