@@ -181,6 +181,8 @@ public static class Scenes {
 		for (int i = 0; i < fields.Length; i++) {
 			Slider slider = i == 0 ? menu.mouseSlider : menu.zoomSlider;
 			InputField input = fields[i].AddComponent<InputField>();
+			// A scene holds each field's starting text, its slider's value in the mirror's form.
+			input.text = slider.value.ToString("0.##");
 			InputFieldSliderMirror mirror = fields[i].AddComponent<InputFieldSliderMirror>();
 			mirror.slider = slider;
 			slider.onValueChanged.AddListener(mirror.SliderValueChanged);

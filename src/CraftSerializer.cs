@@ -82,6 +82,7 @@ public class CraftSerializer : MonoBehaviour {
 			SerialzeCraft("savedCraft");
 		}
 		else if (Input.GetKeyDown(KeyCode.L)) {
+			ClearAllChildren();
 			DeSerializeCraft("savedCraft");
 		}
 		else if (Input.GetKeyDown(KeyCode.Y)) {

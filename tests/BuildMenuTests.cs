@@ -65,7 +65,11 @@ public class BuildMenuTests : Play {
 
 	[Fact]
 	public void SettingsMenuShowsClosesClampsAndSavesResetsAndQuits() {
+		// The sensitivities are static across tests: start at the defaults, as a first run does.
+		MouseSensitivity.MouseValue = 200;
+		MouseSensitivity.ZoomValue = 100;
 		Load("Build");
+		Assert.Equal(new[] { "200", "100" }, new[] { Find<InputField>("Mouse Sensitivity Field").text, Find<InputField>("Zoom Sensitivity Field").text });
 		BuildMenuController menu = Find<BuildMenuController>("BuildMenu");
 		CanvasGroup g = menu.GetComponent<CanvasGroup>();
 		menu.ShowMenu();
@@ -85,15 +89,14 @@ public class BuildMenuTests : Play {
 		// The next run shows the saved values.
 		NextRun();
 		Assert.Equal(0, PlayerLoop.exceptionCount);
-		float[] shown = { Find<Slider>("Mouse Sensitivity").value, Find<Slider>("Zoom Sensitivity").value };
+		Assert.Equal(new[] { 1000f, 400f }, new[] { Find<Slider>("Mouse Sensitivity").value, Find<Slider>("Zoom Sensitivity").value });
+		Assert.Equal(new[] { "1000", "400" }, new[] { Find<InputField>("Mouse Sensitivity Field").text, Find<InputField>("Zoom Sensitivity Field").text });
 		PlayerPrefs.SetString("currentCraft", "Engine");
 		Find<BuildMenuController>("BuildMenu").ResetGame();
 		Player.Frames(1);
 		Assert.Equal(0, Application.loadedLevel);
 		PlayerPrefs.Reload();
 		Assert.Equal("", PlayerPrefs.GetString("currentCraft", "unset"));
-		// Last, as the game loses the saved zoom here (ChangeSensitivity runs mid-Awake).
-		Assert.Equal(new[] { 1000f, 400f }, shown);
 	}
 
 	[Fact]
@@ -150,7 +153,7 @@ public class BuildMenuTests : Play {
 		Assert.Equal("Jet", row.buttonText.text);
 		row.LoadButtonPressed();
 		Player.Frames(1);
-		string loaded = Craft();
+		Assert.Equal("Engine", Craft());
 		Assert.Equal(0f, load.canvasGroup.alpha);
 		Assert.Empty(load.itemParent.GetComponentsInChildren<LoadBuildMenuItem>());
 
@@ -160,8 +163,6 @@ public class BuildMenuTests : Play {
 		Assert.Empty(BuildsDirectory.Instance.builds);
 		Assert.Empty(load.itemParent.GetComponentsInChildren<LoadBuildMenuItem>());
 		Assert.Equal(1f, load.canvasGroup.alpha);
-		// Last, as parts placed on the pig's model survive ClearAllChildren.
-		Assert.Equal("Engine", loaded);
 	}
 
 	[Fact]
@@ -201,6 +202,10 @@ public class BuildMenuTests : Play {
 		Assert.Equal("", Craft());
 		Player.Press(KeyCode.L);
 		Assert.Equal("Engine", Craft());
+		// A second L replaces the craft rather than loading on top of it.
+		Player.Press(KeyCode.L);
+		Assert.Equal("Engine", Craft());
+		Assert.Equal(0, PlayerLoop.exceptionCount);
 
 		PlayerPrefs.SetString("currentCraft", "craft text");
 		var log = new System.IO.StringWriter();
