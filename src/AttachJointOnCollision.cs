@@ -3,6 +3,7 @@ using UnityEngine;
 public class AttachJointOnCollision : MonoBehaviour {
 
     private ConfigurableJoint joint;
+    private bool attached;
 
     void Awake()
     {
@@ -14,10 +15,11 @@ public class AttachJointOnCollision : MonoBehaviour {
     /// </summary>
     void OnCollisionEnter(Collision collision)
     {
-        if (collision.rigidbody != null)
+        if (collision.rigidbody != null && !attached)
         {
             joint.connectedBody = collision.rigidbody;
             rigidbody.isKinematic = false;
+            attached = true;
         }
     }
 }

@@ -10,10 +10,11 @@ public class AudioController : MonoBehaviour
 	void Start () 
 	{
 		// No engine sound in the Build scene, so the object removes itself before it can touch
-		// Thrust.
+		// Thrust; Destroy waits for the frame's end, so Update is stopped at once.
 		if (Application.loadedLevelName == "Build")
 		{
 			Destroy(this.gameObject);
+			enabled = false;
 			return;
 		}
 			

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Text;
 using System;
+using System.Globalization;
 
 public class AxisResponse : SerializableComponent
 {
@@ -19,13 +20,13 @@ public class AxisResponse : SerializableComponent
 	{
 		var builder = new StringBuilder();
 
-		builder.Append(throttleResponse);
+		builder.Append(throttleResponse.ToString(CultureInfo.InvariantCulture));
 		builder.Append( "," );
-		builder.Append(rollResponse);
+		builder.Append(rollResponse.ToString(CultureInfo.InvariantCulture));
 		builder.Append( "," );
-		builder.Append(pitchResponse);
+		builder.Append(pitchResponse.ToString(CultureInfo.InvariantCulture));
 		builder.Append( "," );
-		builder.Append(yawResponse);
+		builder.Append(yawResponse.ToString(CultureInfo.InvariantCulture));
 
 		return builder.ToString();
 	}
@@ -38,10 +39,10 @@ public class AxisResponse : SerializableComponent
 	{
 		string[] tokens = s.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 		int i = 0;
-		Single.TryParse(tokens[i++], out throttleResponse);
-		Single.TryParse(tokens[i++], out rollResponse);
-		Single.TryParse(tokens[i++], out pitchResponse);
-		Single.TryParse(tokens[i++], out yawResponse);
+		Single.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out throttleResponse);
+		Single.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out rollResponse);
+		Single.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out pitchResponse);
+		Single.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out yawResponse);
 		return true;
 	}
 }

@@ -143,9 +143,7 @@ public class ContextMenuController : MonoBehaviour, IPointerEnterHandler, IPoint
 	private bool RaycastForHingedPartInstances () {
 		
 		RaycastHit hit;
-		// The third argument is the maximum ray distance, so clickableLayers.value acts as a
-		// distance here, not a layer filter.
-		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, clickableLayers.value ) ) {
+		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, clickableLayers.value ) ) {
 			
 			SerializablePart part = hit.collider.gameObject.GetComponentInParent<SerializablePart>();
 			if ( part == null ) {
@@ -170,7 +168,7 @@ public class ContextMenuController : MonoBehaviour, IPointerEnterHandler, IPoint
 	private bool RaycastForAxisResponseInstances () {
 		
 		RaycastHit hit;
-		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, clickableLayers.value ) ) {
+		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, clickableLayers.value ) ) {
 			
 			SerializablePart part = hit.collider.gameObject.GetComponentInParent<SerializablePart>();
 			if ( part == null ) {
@@ -192,7 +190,7 @@ public class ContextMenuController : MonoBehaviour, IPointerEnterHandler, IPoint
 	private bool RaycastForDetachOnKeyInstances () {
 		
 		RaycastHit hit;
-		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, clickableLayers.value ) ) {
+		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, clickableLayers.value ) ) {
 			
 			SerializablePart part = hit.collider.gameObject.GetComponentInParent<SerializablePart>();
 			if ( part == null ) {
@@ -214,7 +212,7 @@ public class ContextMenuController : MonoBehaviour, IPointerEnterHandler, IPoint
 	private bool RaycastForControlSurface () {
 		
 		RaycastHit hit;
-		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, clickableLayers.value ) ) {
+		if ( Physics.Raycast( Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, clickableLayers.value ) ) {
 
 			SerializablePart part = hit.collider.gameObject.GetComponentInParent<SerializablePart>();
 			if ( part == null ) {
@@ -291,12 +289,10 @@ public class ContextMenuController : MonoBehaviour, IPointerEnterHandler, IPoint
 		
 		rTrans.position = position;
 		
-		// Value is set before the range, so Slider clamps it to the old min and max, not the
-		// part's.
 		forwardEvents = false;
-		throttleSlider.value = selectedAxisResponse.throttleResponse;
 		throttleSlider.maxValue = selectedAxisResponse.max;
 		throttleSlider.minValue = selectedAxisResponse.min;
+		throttleSlider.value = selectedAxisResponse.throttleResponse;
 		rollSlider.value = selectedAxisResponse.rollResponse;
 		pitchSlider.value = selectedAxisResponse.pitchResponse;
 		yawSlider.value = selectedAxisResponse.yawResponse;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Stores a surface's two deflection limits as "max,fine".
@@ -17,11 +18,11 @@ public class ControlSurfaceSerializer : SerializableComponent {
 		
 		System.Text.StringBuilder str = new System.Text.StringBuilder();
 		
-		str.Append( surface.maxControlDeflection );
+		str.Append( surface.maxControlDeflection.ToString(CultureInfo.InvariantCulture) );
 		
 		str.Append(",");
 		
-		str.Append( surface.fineControlDeflection );
+		str.Append( surface.fineControlDeflection.ToString(CultureInfo.InvariantCulture) );
 		
 		return str.ToString();
 	}
@@ -44,8 +45,8 @@ public class ControlSurfaceSerializer : SerializableComponent {
 			
 		int index = 0;
 		// One value with no comma makes the second read index out of range.
-		float.TryParse( values[index++], out surface.maxControlDeflection );
-		float.TryParse( values[index++], out surface.fineControlDeflection );
+		float.TryParse( values[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out surface.maxControlDeflection );
+		float.TryParse( values[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out surface.fineControlDeflection );
 				
 		return true;
 	}

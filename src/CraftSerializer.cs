@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Saves the craft's parts as a string under a PlayerPrefs key and rebuilds it from one, then hands
@@ -162,18 +163,18 @@ public class CraftSerializer : MonoBehaviour {
 			str.Append( "," );
 			
 			// Part's position, rotation, scale
-			str.Append( position.x ); str.Append( "," );
-			str.Append( position.y ); str.Append( "," );
-			str.Append( position.z ); str.Append( "," );
+			str.Append( position.x.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
+			str.Append( position.y.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
+			str.Append( position.z.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
 			
-			str.Append( rotation.x ); str.Append( "," );
-			str.Append( rotation.y ); str.Append( "," );
-			str.Append( rotation.z ); str.Append( "," );
-			str.Append( rotation.w ); str.Append( "," );
+			str.Append( rotation.x.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
+			str.Append( rotation.y.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
+			str.Append( rotation.z.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
+			str.Append( rotation.w.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
 			
-			str.Append( scale.x ); str.Append( "," );
-			str.Append( scale.y ); str.Append( "," );
-			str.Append( scale.z ); str.Append( ","  );
+			str.Append( scale.x.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
+			str.Append( scale.y.ToString(CultureInfo.InvariantCulture) ); str.Append( "," );
+			str.Append( scale.z.ToString(CultureInfo.InvariantCulture) ); str.Append( ","  );
 			
 			// The SerializablePart's selectedAttachmentPointIndex
 			str.Append( parts[i].selectedAttachmentPointIndex );
@@ -254,18 +255,18 @@ public class CraftSerializer : MonoBehaviour {
 
 			// Trasnform's position / rotation / scale
 			Vector3 position = Vector3.zero;
-			float.TryParse( data[index++], out position.x );
-			float.TryParse( data[index++], out position.y );
-			float.TryParse( data[index++], out position.z );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out position.x );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out position.y );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out position.z );
 			Quaternion rotation = Quaternion.identity;
-			float.TryParse( data[index++], out rotation.x );
-			float.TryParse( data[index++], out rotation.y );
-			float.TryParse( data[index++], out rotation.z );
-			float.TryParse( data[index++], out rotation.w );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.x );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.y );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.z );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out rotation.w );
 			Vector3 scale = Vector3.one;
-			float.TryParse( data[index++], out scale.x );
-			float.TryParse( data[index++], out scale.y );
-			float.TryParse( data[index++], out scale.z );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out scale.x );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out scale.y );
+			float.TryParse( data[index++], NumberStyles.Float, CultureInfo.InvariantCulture, out scale.z );
 			
 			scale.x = scale.x > 0 ? 1 : -1;
 			scale.y = scale.y > 0 ? 1 : -1;

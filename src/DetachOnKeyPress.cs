@@ -126,8 +126,9 @@ public class DetachOnKeyPress : SerializableComponent {
 			OnDetached();
 		}
 		
-		// Disabling does not stop a running coroutine, so later key presses still run
-		// DestroyJoints and fire OnDetached again.
+		// Disabling does not stop a running coroutine, so it is stopped as well: a part detaches
+		// once.
+		StopAllCoroutines();
 		enabled = false;
 	}
 	

@@ -47,11 +47,8 @@ public class DynamicProcTerrain : MonoBehaviour {
 	}
 	
 	private float GetHeight(float x, float z) {
-		// Adds the rounded build origin to the sample point. Grid vertices already include
-		// baseVector, so for those points the origin is counted twice.
-		x += Mathf.Round(lastGenPosition.x);
-		z += Mathf.Round(lastGenPosition.y);
-		
+		// Grid vertices already include the rounded build origin, so x and z are sampled as they
+		// are and each point keeps its height across rebuilds.
 		float y;
 		// Broad hills give 90% of the height and fine bumps 10%, so y stays in roughly
 		// 0..amplitude.
@@ -146,8 +143,7 @@ public class DynamicProcTerrain : MonoBehaviour {
 			}
 		}
 		
-		// The existing mesh is reused and cleared so the collider's sharedMesh reference stays the
-		// same object. A new mesh is made only the first time.
+		// The existing mesh is reused and cleared. A new mesh is made only the first time.
 		Mesh mesh = filter.sharedMesh;
 		if( mesh == null ) {
 			mesh = new Mesh();
@@ -166,6 +162,9 @@ public class DynamicProcTerrain : MonoBehaviour {
 		mesh.normals = normals.ToArray();
 		mesh.colors = colors.ToArray();
 		mesh.RecalculateBounds();
+		// The collider takes the rebuilt geometry only when its mesh is assigned again.
+		if(col)
+			col.sharedMesh = mesh;
 		
 		// The UVs are copied into uv2 after the other data.
 		mesh.uv2 = uvs.ToArray();
@@ -181,12 +180,13 @@ public class DynamicProcTerrain : MonoBehaviour {
 		verts.Add(v2);
 		verts.Add(v3);
 		// generate uvs from vert pos
-		float resetSize = size * 0.5f;
-		// UVs map the local -size/2..size/2 range onto 0..1. Vertices include the world offset, so
-		// once the target moves away from the origin the UVs clamp to 0 or 1.
-		uvs.Add(new Vector2(Mathf.Clamp((v1.x + resetSize)/size, 0, 1), Mathf.Clamp((v1.z + resetSize)/size, 0, 1)));
-		uvs.Add(new Vector2(Mathf.Clamp((v2.x + resetSize)/size, 0, 1), Mathf.Clamp((v2.z + resetSize)/size, 0, 1)));
-		uvs.Add(new Vector2(Mathf.Clamp((v3.x + resetSize)/size, 0, 1), Mathf.Clamp((v3.z + resetSize)/size, 0, 1)));
+		// UVs map the -size/2..size/2 range around the rounded build origin onto 0..1, as the
+		// vertices include that origin.
+		float resetX = size * 0.5f - Mathf.Round(lastGenPosition.x);
+		float resetZ = size * 0.5f - Mathf.Round(lastGenPosition.y);
+		uvs.Add(new Vector2(Mathf.Clamp((v1.x + resetX)/size, 0, 1), Mathf.Clamp((v1.z + resetZ)/size, 0, 1)));
+		uvs.Add(new Vector2(Mathf.Clamp((v2.x + resetX)/size, 0, 1), Mathf.Clamp((v2.z + resetZ)/size, 0, 1)));
+		uvs.Add(new Vector2(Mathf.Clamp((v3.x + resetX)/size, 0, 1), Mathf.Clamp((v3.z + resetZ)/size, 0, 1)));
 		
 		for(int j = 0; j < 3; j ++) {
 			tris.Add(i++);

@@ -152,12 +152,13 @@ public class HeightMap : MonoBehaviour {
 						}
 					}
 					
-					// Material moves only where the steepest drop is at or below the threshold.
-					// Half of (drop minus threshold) shifts between the cell and that neighbour.
-					if (Mathf.Abs(erode) <= maxErosion) {
+					// Material moves only where the steepest drop is beyond the threshold. Half of
+					// (drop minus threshold) slides from the higher of the cell and that neighbour
+					// to the lower.
+					if (Mathf.Abs(erode) > maxErosion) {
 						erode = (erode - maxErosion * Mathf.Sign(erode)) * 0.5f;
-						fMap[x, z] -= erode;
-						fMap[fFlowX, fFlowZ] += erode;
+						fMap[x, z] += erode;
+						fMap[fFlowX, fFlowZ] -= erode;
 					}
 				}
 			}
@@ -187,8 +188,9 @@ public class HeightMap : MonoBehaviour {
 			for (int z = 0; z < mapWidth; z++) {
 				fMap[x, z] = (fMap[x, z] - minHeight) / dif;
 				// The exponent is 1 + prominence/h. Low cells are pushed down hard and cells near
-				// 1 barely change, which sharpens peaks. This runs after normalising to 0..1.
-				fMap[x, z] = Mathf.Pow((fMap[x, z]),1+prominence/fMap[x, z]);
+				// 1 barely change, which sharpens peaks. This runs after normalising to 0..1. The
+				// lowest cell stays 0, since prominence/0 would make its exponent NaN or infinite.
+				fMap[x, z] = fMap[x, z] > 0f ? Mathf.Pow((fMap[x, z]),1+prominence/fMap[x, z]) : 0f;
 				fMap[x, z] *= height;
 				heightMap.SetPixel(x, z, new Color(fMap[x, z], fMap[x, z], fMap[x, z], fMap[x, z]));
 			}
@@ -309,10 +311,10 @@ public class HeightMap : MonoBehaviour {
 						}
 					}
 					
-					if (Mathf.Abs(erode) <= maxErosion) {
+					if (Mathf.Abs(erode) > maxErosion) {
 						erode = (erode - maxErosion * Mathf.Sign(erode)) * 0.5f;
-						cMap[x2, z] -= erode;
-						cMap[fFlowX, fFlowZ] += erode;
+						cMap[x2, z] += erode;
+						cMap[fFlowX, fFlowZ] -= erode;
 					}
 				}
 			}
@@ -407,8 +409,8 @@ public class HeightMap : MonoBehaviour {
 			}
 		}
 		
-		// The min and max are taken before erosion, so eroded values can fall slightly outside
-		// 0..1 after normalising.
+		// The min and max are taken before erosion; erosion only evens out pairs of cells, so the
+		// eroded values stay within them.
 		float minHeight = float.MaxValue;
 		float maxHeight = float.MinValue;
 		
@@ -457,10 +459,10 @@ public class HeightMap : MonoBehaviour {
 						}
 					}
 					
-					if (Mathf.Abs(erode) <= maxErosion) {
+					if (Mathf.Abs(erode) > maxErosion) {
 						erode = (erode - maxErosion * Mathf.Sign(erode))*0.5f;
-						map[x, z] -= erode;
-						map[fFlowX, fFlowZ] += erode;
+						map[x, z] += erode;
+						map[fFlowX, fFlowZ] -= erode;
 					}
 				}
 			}
@@ -473,7 +475,7 @@ public class HeightMap : MonoBehaviour {
 		for (int x = 0; x < mapWidth; x++) {
 			for (int z = 0; z < mapWidth; z++) {
 				map[x, z] = (map[x, z] - minHeight) / dif;
-				map[x, z] = Mathf.Pow(map[x, z], 1 + prominence/map[x, z]);
+				map[x, z] = map[x, z] > 0f ? Mathf.Pow(map[x, z], 1 + prominence/map[x, z]) : 0f;
 				map[x, z] *= height;
 				heightMap.SetPixel(x, z, new Color(map[x, z], map[x, z], map[x, z], map[x, z]));
 			}

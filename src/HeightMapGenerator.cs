@@ -107,9 +107,9 @@ public static class HeightMapGenerator {
 			for (int y = 0; y < mapWidth; y++) {
 				map [x,y] = (map [x,y] - minVal) / range;
 				// Raising to a power above 1 pushes low values down and keeps peaks; e.g. 0.5 with
-				// prominence 0.5 becomes 0.5^2 = 0.25. A value of exactly 0 gives an infinite
-				// exponent.
-				map [x,y] = Mathf.Pow (map [x,y], 1 + (prominence/map[x,y]));
+				// prominence 0.5 becomes 0.5^2 = 0.25. The lowest value stays 0, since prominence/0
+				// would make its exponent NaN or infinite.
+				map [x,y] = map [x,y] > 0f ? Mathf.Pow (map [x,y], 1 + (prominence/map[x,y])) : 0f;
 				map [x,y] *= height;
 			}
 		}
@@ -140,12 +140,12 @@ public static class HeightMapGenerator {
 						}
 					}
 					
-					// Material only moves when the steepest neighbour difference is within the
-					// talus threshold, half the excess shifting between the two cells.
-					if (Mathf.Abs (maxDiff) <= talusAngle) {
+					// Material only moves when the steepest neighbour difference is beyond the
+					// talus threshold, half the excess sliding from the higher cell to the lower.
+					if (Mathf.Abs (maxDiff) > talusAngle) {
 						maxDiff = (maxDiff - ((talusAngle * Mathf.Sign (maxDiff)))) * .5f;
-						map [x,y] -= maxDiff;
-						map [maxX,maxY] += maxDiff;
+						map [x,y] += maxDiff;
+						map [maxX,maxY] -= maxDiff;
 					}
 				}
 			}

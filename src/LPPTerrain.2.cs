@@ -143,6 +143,9 @@ public class LPPTerrain : MonoBehaviour
 			return;
 		}
 		
+		// Surplus chunks from a larger earlier count, or all of them for a single chunk, go.
+		DestroyExtraChildChunks( chunks == 1 ? 0 : chunks * chunks );
+		
 		if( chunks == 1 )
 			GenerateMesh();
 		else
@@ -151,8 +154,7 @@ public class LPPTerrain : MonoBehaviour
 			if( childChunks == null )
 				childChunks = new List<LPPTerrain>();
 			
-			// Existing chunks are reused and only missing ones are added; surplus chunks from a
-			// larger earlier count are kept.
+			// Existing chunks are reused and only missing ones are added.
 			while( childChunks.Count < chunks * chunks )
 				childChunks.Add( BuildChildObject() );
 			
@@ -419,9 +421,13 @@ public class LPPTerrain : MonoBehaviour
 	{
 		float s = Time.realtimeSinceStartup;
 		
-		//clear the old ones
+		//clear the old ones, with their combined meshes
 		if( scatterParent != null )
+		{
+			foreach( MeshFilter filter in scatterParent.GetComponentsInChildren<MeshFilter>() )
+				DestroyImmediate( filter.sharedMesh );
 			DestroyImmediate( scatterParent.gameObject );
+		}
 		
 		if( scatter == null )
 			scatter = new List<Transform>();

@@ -29,12 +29,13 @@ public static class MouseSensitivity {
 			return mouseSensitivity;
 		} 
 		set {
+			// Reading the other value first loads both, so the event never passes an unloaded 0.
+			zoomSensitivity = ZoomValue;
 			// Clamped to 50..1000 before saving, so a stored value is always in range.
 			mouseSensitivity = Mathf.Clamp(value, minMouse, maxMouse);
 			PlayerPrefs.SetFloat("mouseSensitivity", mouseSensitivity);
 
-			// The event passes both values; if a setter runs before any getter, the other value is
-			// still 0.
+			// The event passes both values.
 			if (OnSensitivityChanged != null) {
 				OnSensitivityChanged(mouseSensitivity, zoomSensitivity);
 			}
@@ -52,6 +53,7 @@ public static class MouseSensitivity {
 			return zoomSensitivity;
 		}
 		set {
+			mouseSensitivity = MouseValue;
 			zoomSensitivity = Mathf.Clamp(value, minZoom, maxZoom);
 			PlayerPrefs.SetFloat("zoomSensitivity", zoomSensitivity);
 

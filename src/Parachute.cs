@@ -74,10 +74,10 @@ public class Parachute : MonoBehaviour {
 		// component.
 		while (rigidbody.velocity.magnitude > 0.5f) {
 			lookDirection = (transform.position - rigidbody.velocity);
-			// Blends between consecutive look targets by deltaTime to damp jitter in the chute's
-			// facing.
+			// Blends the last blended look target toward the new one by deltaTime to damp jitter in
+			// the chute's facing.
 			parachuteModel.LookAt(Vector3.Lerp(prevDirection, lookDirection, Time.deltaTime), Vector3.right);
-			prevDirection = lookDirection;
+			prevDirection = Vector3.Lerp(prevDirection, lookDirection, Time.deltaTime);
 			yield return null;
 		}
 		parachuteModel.gameObject.SetActive(false);

@@ -70,13 +70,28 @@ public class PartPlacer : MonoBehaviour {
 	}
 	
 	private void StartPlacingAPart(PartInfo partInfo) {
-		if (instance != null)
-			Destroy(instance.gameObject);
+		StopPlacing();
 		StartCoroutine(Place(partInfo.prefab, false));
 	}
 
 	private void StartPlacingStrut() {
+		StopPlacing();
 		StartCoroutine(PlaceStrut());
+	}
+
+	/// <summary>
+	/// Stops a placement still running, with its held part and partner; PickPart, which runs for the
+	/// placer's lifetime, starts again.
+	/// </summary>
+	private void StopPlacing() {
+		StopAllCoroutines();
+		StartCoroutine(PickPart());
+		if (instance != null) {
+			ClearAttachmentPointIndicatorsPastIndex(0);
+			Destroy(instance.gameObject);
+			if (symmetryMode && symmetryPartner != null)
+				Destroy(symmetryPartner.gameObject);
+		}
 	}
 
 	private IEnumerator PlaceStrut () {
@@ -229,6 +244,7 @@ public class PartPlacer : MonoBehaviour {
 				Destroy(sPart.symmetryPartner.gameObject);
 				sPart.symmetryPartner = null;
 			}
+			symmetryPartner = null;
 		}
 
 		ChangeSharedMaterialOfChildRenderers(instance, placingMaterial);
@@ -297,6 +313,13 @@ public class PartPlacer : MonoBehaviour {
 				SetupAttachmentPointIndicators(sPart);
 			}
 		
+			// Symmetry turned on partway through a placement gets a partner of its own.
+			if (symmetryMode && symmetryPartner == null) {
+				ClearAttachmentPointIndicatorsPastIndex(0);
+				SetupSymmetryPartner();
+				SetupAttachmentPointIndicators(sPart);
+			}
+
 			RaycastHit hitInfo;
 			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hitInfo, 1000, placableSurfaceLayers)) {
 				placingMaterial.SetColor("_ShadingColor", validColor);
@@ -375,6 +398,7 @@ public class PartPlacer : MonoBehaviour {
 
 						sPart.selectedAttachmentPointIndex = attachmentPointIndex;
 						instance.localPosition = -sPart.selectedAttachmentPoint;
+						ChangeLayerOfChildSerializableObjects(instance, ignoreRaycasts);
 
 						if (symmetryMode) {
 							SetupSymmetryPartner();

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 
 /// <summary>
 /// A bar between two points on the craft. It is stretched between its anchors, and in flight it
@@ -46,12 +47,12 @@ public class Strut : SerializableComponent {
 	/// </summary>
 	public override string Serialize() {
 		var builder = new StringBuilder();
-		builder.Append(anchor1.x); builder.Append(",");
-		builder.Append(anchor1.y); builder.Append(",");
-		builder.Append(anchor1.z); builder.Append(",");
-		builder.Append(anchor2.x); builder.Append(",");
-		builder.Append(anchor2.y); builder.Append(",");
-		builder.Append(anchor2.z); builder.Append(",");
+		builder.Append(anchor1.x.ToString(CultureInfo.InvariantCulture)); builder.Append(",");
+		builder.Append(anchor1.y.ToString(CultureInfo.InvariantCulture)); builder.Append(",");
+		builder.Append(anchor1.z.ToString(CultureInfo.InvariantCulture)); builder.Append(",");
+		builder.Append(anchor2.x.ToString(CultureInfo.InvariantCulture)); builder.Append(",");
+		builder.Append(anchor2.y.ToString(CultureInfo.InvariantCulture)); builder.Append(",");
+		builder.Append(anchor2.z.ToString(CultureInfo.InvariantCulture)); builder.Append(",");
 		builder.Append(BodyID(body1)); builder.Append(",");
 		builder.Append(BodyID(body2));
 		return builder.ToString();
@@ -64,12 +65,12 @@ public class Strut : SerializableComponent {
 		}
 
 		int i = 0;
-		float.TryParse(tokens[i++], out anchor1.x);
-		float.TryParse(tokens[i++], out anchor1.y);
-		float.TryParse(tokens[i++], out anchor1.z);
-		float.TryParse(tokens[i++], out anchor2.x);
-		float.TryParse(tokens[i++], out anchor2.y);
-		float.TryParse(tokens[i++], out anchor2.z);
+		float.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out anchor1.x);
+		float.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out anchor1.y);
+		float.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out anchor1.z);
+		float.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out anchor2.x);
+		float.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out anchor2.y);
+		float.TryParse(tokens[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out anchor2.z);
 
 		int id;
 		int.TryParse(tokens[i++], out id);

@@ -6,7 +6,7 @@ public class WheelColliderOrientator : MonoBehaviour {
 	void Awake () { // This fixes WheelColliders on Transform children
 		// A negative dot means the wheel is upside down, so it is flipped half a turn.
 		if (Vector3.Dot (transform.up, Vector3.up) < 0) {
-			transform.Rotate (transform.forward, 180);
+			transform.Rotate (Vector3.forward, 180);
 		}		
 	}
 

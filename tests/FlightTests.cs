@@ -168,6 +168,9 @@ public class FlightTests : Play {
 		Player.Press(KeyCode.Keypad1);
 		Assert.Null(d.GetComponent<ConfigurableJoint>());
 		Assert.Equal(1, raised);
+		// a part detaches once: its key pressed again tells no one
+		Player.Press(KeyCode.Alpha1);
+		Assert.Equal(1, raised);
 	}
 
 	[Fact]

@@ -111,6 +111,20 @@ public class PlacingTests : Play {
 		Vector3 mirrored = engine.position;
 		mirrored.x = -mirrored.x;
 		Near(mirrored, other.position);
+
+		// symmetry turned on partway through a placement gets the part a partner of its own
+		Toggle symmetry = Find<Toggle>("Symmetry Toggle");
+		symmetry.isOn = false;
+		Select("Wing");
+		symmetry.isOn = true;
+		Point(0, 1, 0);
+		Player.Frames(1);
+		SerializablePart top = Held().GetComponent<SerializablePart>();
+		Player.Click();
+		EndPlacing();
+		Assert.Same(model, top.symmetryPartner.parent);
+		Assert.Same(top.transform, top.symmetryPartner.GetComponent<SerializablePart>().symmetryPartner);
+		Near(mirrored, other.position);
 	}
 
 	[Fact]
@@ -126,6 +140,24 @@ public class PlacingTests : Play {
 		EndPlacing();
 		Assert.True(held == null);
 		Assert.True(partner == null);
+
+		// choosing another part, or the strut, drops the held part and its partner as well
+		Select("Wing");
+		held = Held();
+		partner = GameObject.Find("Wing(Clone)(Clone)");
+		Select("Engine");
+		Assert.True(held == null && partner == null);
+		Point(1, 0.3f, 0);
+		Player.Frames(1);
+		Player.Click();
+		held = Held();
+		Find<StrutButton>("Strut Button").ButtonPressed();
+		Player.Frames(1);
+		Assert.True(held == null);
+		EndPlacing();
+		Assert.Equal(2, model.GetComponentsInChildren<Thrust>().Length);
+		Assert.Empty(model.GetComponentsInChildren<Lift>());
+		Assert.Equal(0, PlayerLoop.exceptionCount);
 	}
 
 	[Fact]
@@ -233,6 +265,20 @@ public class PlacingTests : Play {
 		Assert.Equal(1f, response.throttleResponse);
 		Player.PointAtNothing();
 		Player.Click();
+		Assert.Equal(0f, menu.axisGroup.alpha);
+		// the slider takes the part's range before its value
+		response.min = 0;
+		response.max = 2;
+		response.throttleResponse = 1.5f;
+		Point(0, 0, 2);
+		Player.RightClick();
+		Assert.Equal(1.5f, menu.throttleSlider.value);
+		// only the clickable layers are hit
+		Player.PointAtNothing();
+		Player.Click();
+		menu.clickableLayers = LayerMask.GetMask("Root");
+		Point(0, 0, 2);
+		Player.RightClick();
 		Assert.Equal(0f, menu.axisGroup.alpha);
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -10,6 +11,8 @@ using Xunit;
 /// </summary>
 public abstract class Play : IDisposable {
 
+	readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
 	protected Play() {
 		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "program-tests-" + Guid.NewGuid() + ".json");
 		PlayerPrefs.Reload();
@@ -19,6 +22,7 @@ public abstract class Play : IDisposable {
 	}
 
 	public void Dispose() {
+		CultureInfo.CurrentCulture = culture;
 		if (File.Exists(PlayerPrefs.path)) File.Delete(PlayerPrefs.path);
 	}
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,9 +16,9 @@ public class WorldTests : Play {
 
 	static float Rough(float[] a) { return a.Skip(1).Select((v, i) => Mathf.Abs(v - a[i])).Sum(); }
 
-	static float[] Fault(int seed, int erosion, Texture2D t = null) {
+	static float[] Fault(int seed, int erosion, Texture2D t = null, float height = 0.8f, int smoothing = 2) {
 		t = t ?? new Texture2D(32, 32);
-		HeightMapGenerator.FaultMap(t, seed, 40, 32, 0.8f, 0.2f, erosion, 2);
+		HeightMapGenerator.FaultMap(t, seed, 40, 32, height, 0.2f, erosion, smoothing);
 		return A(t);
 	}
 
@@ -41,13 +42,14 @@ public class WorldTests : Play {
 
 	[Fact]
 	public void HeightMapSettingsShapeTheMap() {
-		float[] plain = Diamond(0, 0.1f, 0), smooth = Diamond(1, 0.1f, 0), sharp = Diamond(0, 1, 0);
+		float[] plain = Diamond(0, 0.1f, 0), smooth = Diamond(1, 0.1f, 0), sharp = Diamond(0, 1, 0), eroded = Diamond(0, 0.1f, 1);
 		Assert.Equal(65 * 65, plain.Length); // 40 rounds up to 2^n + 1
-		Assert.All(plain.Concat(smooth).Concat(sharp), v => Assert.InRange(v, 0f, 0.7f));
+		// no prominence leaves the lowest cell at 0; erosion keeps the cells within the range
+		Assert.All(plain.Concat(smooth).Concat(sharp).Concat(eroded).Concat(Diamond(0, 0, 0)), v => Assert.InRange(v, 0f, 0.7f));
 		Assert.Equal(0.7f, plain.Max(), 4);
 		Assert.True(Rough(smooth) < Rough(plain));
 		Assert.True(sharp.Average() < plain.Average());
-		Assert.True(Diamond(1, 0.1f, 1).Max() < smooth.Max());
+		Assert.True(Rough(eroded) < Rough(plain));
 		PlayerLoop.RegisterScene("Seeded", () => {
 			HeightMap m = new GameObject("M").AddComponent<HeightMap>();
 			m.randomizeSeedOnAwake = m.generateOnAwake = true;
@@ -66,8 +68,9 @@ public class WorldTests : Play {
 		Assert.NotEqual(a, Fault(4, 0));
 		Assert.All(a, v => Assert.InRange(v, 0f, 0.8f));
 		Assert.Equal(0.8f, a.Max(), 4);
-		Assert.Equal(Fault(3, 1), Fault(3, 1));
-		Assert.NotEqual(a, Fault(3, 1));
+		// erosion wears steep steps down, the same way each time
+		Assert.Equal(Fault(3, 1, null, 10, 0), Fault(3, 1, null, 10, 0));
+		Assert.True(Rough(Fault(3, 1, null, 10, 0)) < Rough(Fault(3, 0, null, 10, 0)));
 		// a texture of another width is not written
 		Assert.All(Fault(3, 0, new Texture2D(8, 8)), v => Assert.Equal(1f, v));
 	}
@@ -91,6 +94,10 @@ public class WorldTests : Play {
 		Assert.Single(t.GetComponentsInChildren<LPPTerrain>());
 		t.GenerateTerrain();
 		Assert.Equal(5, t.GetComponentsInChildren<LPPTerrain>().Length);
+		// back to one chunk: the old chunks go
+		t.chunks = 1;
+		t.GenerateTerrain();
+		Assert.Single(t.GetComponentsInChildren<LPPTerrain>());
 		Assert.Equal(0, PlayerLoop.exceptionCount);
 	}
 
@@ -185,10 +192,24 @@ public class WorldTests : Play {
 		pig.position = new Vector3(0, 0, 60);
 		Player.Frames(1);
 		Assert.Equal(60, m.bounds.center.z, 1);
+		// each point the next build shares with this one keeps its height
+		Vector3[] before = m.vertices;
+		pig.position = new Vector3(0, 0, 135);
+		Player.Frames(1);
+		Vector3[] after = m.vertices;
+		int shared = 0;
+		foreach (Vector3 v in after)
+			foreach (Vector3 w in before.Where(w => Mathf.Abs(w.x - v.x) < 1e-3f && Mathf.Abs(w.z - v.z) < 1e-3f)) {
+				Assert.Equal(w.y, v.y, 3);
+				shared++;
+			}
+		Assert.True(shared > 100);
 	}
 
 	[Fact]
 	public void PartFormatsReadBack() {
+		// under a culture that writes decimal commas too
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Load("Build");
 		PartsDirectory d = Find<PartsDirectory>("PartsDirectory");
 		System.Func<string, SerializableComponent> make = n => ((Transform)Object.Instantiate(d.GetPrefabFromName(n))).GetComponent<SerializableComponent>();
@@ -196,7 +217,7 @@ public class WorldTests : Play {
 		ax.rollResponse = -1; ax.yawResponse = 0.25f;
 		ControlSurfaceSerializer cs = (ControlSurfaceSerializer)make("Aileron");
 		ControlSurface surface = cs.GetComponentInChildren<ControlSurface>();
-		surface.maxControlDeflection = 12; surface.fineControlDeflection = 3;
+		surface.maxControlDeflection = 12; surface.fineControlDeflection = 2.5f;
 		DetachOnKeyPress dk = (DetachOnKeyPress)make("Detacher");
 		dk.keyCodes[3] = dk.keyCodes[9] = true;
 		HingedPart hp = (HingedPart)make("Hinge");
@@ -221,6 +242,7 @@ public class WorldTests : Play {
 
 	[Fact]
 	public void StrutLastsFromBuildToFly() {
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Load("Build");
 		PlacePart("Wing", new Vector3(1, 0, 0));
 		Transform pig = GameObject.Find("Pig").transform;
