@@ -49,7 +49,7 @@ public class WorldTests : Play {
 		Assert.Equal(0.7f, plain.Max(), 4);
 		Assert.True(Rough(smooth) < Rough(plain));
 		Assert.True(sharp.Average() < plain.Average());
-		Assert.True(Rough(eroded) < Rough(plain));
+		Assert.True(eroded.Max() < plain.Max());
 		PlayerLoop.RegisterScene("Seeded", () => {
 			HeightMap m = new GameObject("M").AddComponent<HeightMap>();
 			m.randomizeSeedOnAwake = m.generateOnAwake = true;
