@@ -149,8 +149,6 @@ public class DynamicProcTerrain : MonoBehaviour {
 			mesh = new Mesh();
 			mesh.name = "Terrain";
 			filter.sharedMesh = mesh;
-			if(col)
-				col.sharedMesh = mesh;
 		}
 		else {
 			mesh.Clear();

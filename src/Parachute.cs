@@ -76,8 +76,8 @@ public class Parachute : MonoBehaviour {
 			lookDirection = (transform.position - rigidbody.velocity);
 			// Blends the last blended look target toward the new one by deltaTime to damp jitter in
 			// the chute's facing.
-			parachuteModel.LookAt(Vector3.Lerp(prevDirection, lookDirection, Time.deltaTime), Vector3.right);
 			prevDirection = Vector3.Lerp(prevDirection, lookDirection, Time.deltaTime);
+			parachuteModel.LookAt(prevDirection, Vector3.right);
 			yield return null;
 		}
 		parachuteModel.gameObject.SetActive(false);
