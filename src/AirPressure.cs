@@ -13,11 +13,11 @@ public class AirPressure : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Input is an altitude; it is normalized by topOfAtmosphere before sampling the curve, so
-	/// 10000 samples at 0.5.
+	/// The altitude is normalized by topOfAtmosphere before sampling the curve, so 10000 samples
+	/// at 0.5.
 	/// </summary>
-	public static float AirPressureAtAltitude(float pressure)
+	public static float AirPressureAtAltitude(float altitude)
 	{
-		return instance.pressureCurve.Evaluate(pressure / instance.topOfAtmosphere);
+		return instance.pressureCurve.Evaluate(altitude / instance.topOfAtmosphere);
 	}
 }

@@ -31,7 +31,7 @@ public class BuildsDirectory : MonoBehaviour {
 	/// Saving under a name that is already listed replaces its data and lists it once.
 	/// </summary>
 	public void SaveBuild(string name) {
-		craft.SerialzeCraft(BuildKey(name));
+		craft.SerializeCraft(BuildKey(name));
 		if (!builds.Contains(name)) {
 			builds.Add(name);
 			SaveList();

@@ -72,7 +72,7 @@ public class CraftSerializer : MonoBehaviour {
 	
 	private void OnWillLoadScene () {
 		if ( serializeOnWillLoadScene ) {
-			SerialzeCraft("currentCraft");
+			SerializeCraft("currentCraft");
 		}
 	}
 	
@@ -80,7 +80,7 @@ public class CraftSerializer : MonoBehaviour {
 	private void Update () {
 	
 		if (Input.GetKeyDown(KeyCode.K)) {
-			SerialzeCraft("savedCraft");
+			SerializeCraft("savedCraft");
 		}
 		else if (Input.GetKeyDown(KeyCode.L)) {
 			ClearAllChildren();
@@ -114,7 +114,7 @@ public class CraftSerializer : MonoBehaviour {
 	/// <summary>
 	/// Saves key component data about every SerializablePart's transform
 	/// </summary>
-	public void SerialzeCraft ( string craftName ) {
+	public void SerializeCraft ( string craftName ) {
 		
 		SerializablePart[] parts = GetComponentsInChildren<SerializablePart>();
 		
@@ -217,8 +217,8 @@ public class CraftSerializer : MonoBehaviour {
 		
 		// Delimiters
 		char[] delimiters = { ';' };
-		char[] partDelimiters_Data_Data = { ':' };
-		char[] contextDelimiters = { '/' };
+		char[] partDataDelimiters = { ':' };
+		char[] componentDelimiters = { '/' };
 		char[] dataDelimiters = { ',' };
 				
 		string[] parts = loadData.Split( delimiters, System.StringSplitOptions.RemoveEmptyEntries );
@@ -237,7 +237,7 @@ public class CraftSerializer : MonoBehaviour {
 		for (int i = 0 ; i < parts.Length ; i++) {
 
 			// Split the parts into two strings: SerializablePart data and SerailzableComponent Data
-			string[] partData = parts[i].Split( partDelimiters_Data_Data, System.StringSplitOptions.RemoveEmptyEntries );
+			string[] partData = parts[i].Split( partDataDelimiters, System.StringSplitOptions.RemoveEmptyEntries );
 			
 			// This string will be the SerializablePart data
 			string[] data = partData[0].Split( dataDelimiters, System.StringSplitOptions.RemoveEmptyEntries );
@@ -336,12 +336,12 @@ public class CraftSerializer : MonoBehaviour {
 					
 					// The stored text starts with '/', so RemoveEmptyEntries leaves the component
 					// data at index 0.
-					string[] spart_scomp = pair.Value.serializedComponents.Split( contextDelimiters, System.StringSplitOptions.RemoveEmptyEntries );
+					string[] componentData = pair.Value.serializedComponents.Split( componentDelimiters, System.StringSplitOptions.RemoveEmptyEntries );
 					
 					SerializableComponent sComp = pair.Value.transform.GetComponent<SerializableComponent>();
 					if ( sComp != null ) {
 						
-						sComp.Deserialize( spart_scomp[0], this );
+						sComp.Deserialize( componentData[0], this );
 						
 					}
 				}

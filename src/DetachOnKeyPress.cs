@@ -30,18 +30,18 @@ public class DetachOnKeyPress : SerializableComponent {
 	}
 	
 	private void CheckForNoSelectedKey () {
-		bool check = false;
+		bool anyKeySelected = false;
 		
 		for (int i = 0 ; i < 10 ; i++) {
 			if (keyCodes[i]) {
-				check = true;
+				anyKeySelected = true;
 				break;
 			}
 		}
 		
 		// Only parts with at least one key get the input coroutine, so parts without keys never
 		// poll.
-		if (check) {
+		if (anyKeySelected) {
 			StartCoroutine( CheckForInput() );
 		}
 	}

@@ -72,11 +72,11 @@ public class DynamicProcTerrain : MonoBehaviour {
 		spacing = size/attributes.detail;
 		
 		Vector3 v1, v2, v3, v4;
-		float rand1, offset;
+		float irregularity, offset;
 		int i, j, m;
 		
 		// make a grid of verts on the x z plane
-		float begZ = -size * 0.5f;
+		float gridStart = -size * 0.5f;
 		
 		// The grid is centred on the rounded target position, so small moves do not shift vertices
 		// by fractions of a unit.
@@ -87,25 +87,25 @@ public class DynamicProcTerrain : MonoBehaviour {
 			offset = spacing*0.5f * (i%2);
 			m = i%2==0 ? 0 : -1;
 			for (j = 0; j < attributes.detail; j ++) {
-				v1 = new Vector3 ((j+m) * spacing + offset + begZ,  0, i * spacing + begZ) + baseVector;
-				v2 = new Vector3 ((j+m+1) * spacing + offset + begZ,  0, i * spacing + begZ) + baseVector;
-				v3 = new Vector3 ((j+m) * spacing + spacing*0.5f + offset + begZ,  0, (i+1) * spacing + begZ) + baseVector;
-				v4 = new Vector3 ((j+m+1) * spacing + spacing*0.5f + offset + begZ,  0, (i+1) * spacing + begZ) + baseVector;
+				v1 = new Vector3 ((j+m) * spacing + offset + gridStart,  0, i * spacing + gridStart) + baseVector;
+				v2 = new Vector3 ((j+m+1) * spacing + offset + gridStart,  0, i * spacing + gridStart) + baseVector;
+				v3 = new Vector3 ((j+m) * spacing + spacing*0.5f + offset + gridStart,  0, (i+1) * spacing + gridStart) + baseVector;
+				v4 = new Vector3 ((j+m+1) * spacing + spacing*0.5f + offset + gridStart,  0, (i+1) * spacing + gridStart) + baseVector;
 				
 				// The same jitter goes onto x and z, so points move only along the diagonal.
 				if(attributes.irregularity > 0) {
-					rand1 = GridIrregularity(v1);
-					v1.x += rand1;
-					v1.z += rand1;
-					rand1 = GridIrregularity(v2);
-					v2.x += rand1;
-					v2.z += rand1;
-					rand1 = GridIrregularity(v3);
-					v3.x += rand1;
-					v3.z += rand1;
-					rand1 = GridIrregularity(v4);
-					v4.x += rand1;
-					v4.z += rand1;
+					irregularity = GridIrregularity(v1);
+					v1.x += irregularity;
+					v1.z += irregularity;
+					irregularity = GridIrregularity(v2);
+					v2.x += irregularity;
+					v2.z += irregularity;
+					irregularity = GridIrregularity(v3);
+					v3.x += irregularity;
+					v3.z += irregularity;
+					irregularity = GridIrregularity(v4);
+					v4.x += irregularity;
+					v4.z += irregularity;
 				}
 				
 				v1.y = GetHeight(v1.x, v1.z);
@@ -121,21 +121,21 @@ public class DynamicProcTerrain : MonoBehaviour {
 				// Even rows leave a gap at the left edge and odd rows leave one at the right edge,
 				// because of the stagger. One extra triangle fills each gap.
 				if(i%2==0 && j==0) {
-					Vector3 vLeft = new Vector3(-size * 0.5f,  0, (i+1) * spacing + begZ) + baseVector;
+					Vector3 vLeft = new Vector3(-size * 0.5f,  0, (i+1) * spacing + gridStart) + baseVector;
 					if(attributes.irregularity > 0) {
-						rand1 = GridIrregularity(vLeft);
-						vLeft.x += rand1;
-						vLeft.z += rand1;
+						irregularity = GridIrregularity(vLeft);
+						vLeft.x += irregularity;
+						vLeft.z += irregularity;
 					}
 					vLeft.y = GetHeight(vLeft.x, vLeft.z);
 					BuildFaceLand(v1, vLeft, v3, verts, uvs, tris, colors, normals);
 				}
 				else if(i%2!=0 && j == attributes.detail - 1) {
-					Vector3 vRight = new Vector3(size * 0.5f,  0, i * spacing + begZ) + baseVector;
+					Vector3 vRight = new Vector3(size * 0.5f,  0, i * spacing + gridStart) + baseVector;
 					if(attributes.irregularity > 0) {
-						rand1 = GridIrregularity(vRight);
-						vRight.x += rand1;
-						vRight.z += rand1;
+						irregularity = GridIrregularity(vRight);
+						vRight.x += irregularity;
+						vRight.z += irregularity;
 					}
 					vRight.y = GetHeight(vRight.x, vRight.z);
 					BuildFaceLand(v4, vRight, v2, verts, uvs, tris, colors, normals);
@@ -190,12 +190,12 @@ public class DynamicProcTerrain : MonoBehaviour {
 			tris.Add(i++);
 		}
 		
-		Color col;
+		Color color;
 		
 		float avgHeight = (v1.y + v2.y + v3.y) / 3;
 		// The gradient is sampled at average height / amplitude, with random jitter, so
 		// neighbouring faces differ slightly in tint.
-		col = attributes.colorGradient.Evaluate(avgHeight / attributes.amplitude + Random.Range(-attributes.randomColorOffset, attributes.randomColorOffset));
+		color = attributes.colorGradient.Evaluate(avgHeight / attributes.amplitude + Random.Range(-attributes.randomColorOffset, attributes.randomColorOffset));
 		
 		Vector3 vect1 = v2 - v1;
 		Vector3 vect2 = v3 - v1;
@@ -204,11 +204,11 @@ public class DynamicProcTerrain : MonoBehaviour {
 		// cutoff, the face blends toward cliffColor, and steeper faces get more of it.
 		float angleDif = Vector3.Dot(Vector3.up,norm);
 		if (angleDif <= attributes.cliffAngleCutoff) {
-			col = Color.Lerp(attributes.cliffColor, col, angleDif);
+			color = Color.Lerp(attributes.cliffColor, color, angleDif);
 		}
 		
 		for (int j = 0; j < 3; j++) {
-			colors.Add(col);
+			colors.Add(color);
 			normals.Add(norm);
 		}
 	}

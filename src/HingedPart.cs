@@ -35,14 +35,14 @@ public class HingedPart : SerializableComponent {
 	/// The hinge coroutine only starts if at least one key has a nonzero value.
 	/// </summary>
 	void CheckForNoSelectedKey () {
-		bool triggerKeyIsPressed = false;
+		bool anyKeySelected = false;
 		foreach (int key in keys) {
 			if (key != 0) {
-				triggerKeyIsPressed = true;
+				anyKeySelected = true;
 				break;
 			}
 		}
-		if (triggerKeyIsPressed) {
+		if (anyKeySelected) {
 			StartCoroutine(PowerHinge());
 		}
 	}
