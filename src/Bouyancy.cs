@@ -44,7 +44,7 @@ public class Bouyancy : MonoBehaviour
 			}
 		}
 		
-		pctSubmerged = (float)submergedCount / (float)floats.Length;
+		pctSubmerged = (float)submergedCount / floats.Length;
 		
 		// Raised every physics step, not only when the state flips.
 		if(OnSubmergedChanged != null)

@@ -19,12 +19,12 @@ public class BuildMenuController : MonoBehaviour
 		float zoom = MouseSensitivity.ZoomValue;
 		
 		// Slider ranges set the limits for sensitivity values the user can pick.
-		mouseSlider.minValue = 50;
-		mouseSlider.maxValue = 1000;
+		mouseSlider.minValue = MouseSensitivity.minMouse;
+		mouseSlider.maxValue = MouseSensitivity.maxMouse;
 		mouseSlider.value = mouse;
 		
-		zoomSlider.minValue = 25;
-		zoomSlider.maxValue = 500;
+		zoomSlider.minValue = MouseSensitivity.minZoom;
+		zoomSlider.maxValue = MouseSensitivity.maxZoom;
 		zoomSlider.value = zoom;
 		
 		// Quitting does nothing in the web player or editor, so the button is hidden and made

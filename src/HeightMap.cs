@@ -219,7 +219,7 @@ public class HeightMap : MonoBehaviour {
 		
 		int x, y;
 		Vector2 cVect = Vector2.zero;
-		Vector3 cVectOrigin = new Vector2(mapWidth/2f, mapWidth/2f);
+		Vector2 cVectOrigin = new Vector2(mapWidth/2f, mapWidth/2f);
 		
 		for( int quantity = 0; quantity < iterations; quantity++ ) {
 			x = Random.Range(0, mapWidth);

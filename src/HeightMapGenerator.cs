@@ -49,7 +49,7 @@ public static class HeightMapGenerator {
 			}
 			
 			// Gradually decrease the strength of faulting
-			displacement = Mathf.Lerp (1.25f, 0.25f, ((float)e)/((float)iterations));
+			displacement = Mathf.Lerp (1.25f, 0.25f, (float)e / iterations);
 		}
 		
 		// Smooth Map
@@ -168,6 +168,5 @@ public static class HeightMapGenerator {
 		// Calculate and show how long it took
 		float totalSeconds = Time.realtimeSinceStartup - startSeconds;
 		Debug.Log ("Height map generation took " + totalSeconds + "seconds");
-		return;
 	}
 }

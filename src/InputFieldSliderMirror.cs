@@ -21,9 +21,8 @@ public class InputFieldSliderMirror : MonoBehaviour {
 	
 	public void FieldValueChanged (string value) {
 		float v = 0;
-		var result = float.TryParse(value, out v);
-		if (!result) {
-			iField.text = value.ToString ();
+		if (!float.TryParse(value, out v)) {
+			iField.text = value;
 			return;
 		}
 		// Out-of-range values are clamped to the slider limits and the field is rewritten to show

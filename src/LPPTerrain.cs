@@ -177,8 +177,8 @@ public class LPPTerrain : MonoBehaviour
 					
 					// Each chunk samples its own tile of the height map in 0..1 texture space,
 					// matching its placement.
-					hm.x = (float)x/(float)chunks;
-					hm.y = (float)y/(float)chunks;
+					hm.x = (float)x/chunks;
+					hm.y = (float)y/chunks;
 					hm.width = 1.0f/chunks;
 					hm.height = hm.width;
 					childChunks[index].heightMapRect = hm;
@@ -407,7 +407,7 @@ public class LPPTerrain : MonoBehaviour
 			SpawnScatterMesh( theMesh );
 		
 		MeshCollider mc = GetComponent<MeshCollider>();
-		if( (bool)mc )
+		if( mc )
 		{
 			// The collider is assigned after the mesh is rebuilt so it picks up the new geometry.
 			mc.sharedMesh = mf.sharedMesh;
@@ -419,8 +419,6 @@ public class LPPTerrain : MonoBehaviour
 	
 	void SpawnScatterMesh( Mesh mesh )
 	{
-		float s = Time.realtimeSinceStartup;
-		
 		//clear the old ones, with their combined meshes
 		if( scatterParent != null )
 		{
@@ -558,8 +556,6 @@ public class LPPTerrain : MonoBehaviour
 			
 			scatter.Add( placer );
 		}
-		
-		s = Time.realtimeSinceStartup - s; 
 	}
             
 	void BuildFaceLand( Vector3 v1, Vector3 v2, Vector3 v3, List<Vector3> verts, List<Vector2> uvs, List<int> tris, List<Color> colors, List<Vector3> normals )
