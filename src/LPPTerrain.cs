@@ -110,6 +110,23 @@ public class LPPTerrain : MonoBehaviour
 			mc.sharedMesh = null;
 		}
 		
+		DestroyScatter();
+		
+		if( water != null )
+		{
+			DestroyImmediate( water.GetComponent<MeshFilter>().sharedMesh );
+			DestroyImmediate( water.gameObject );
+			water = null;
+		}
+		
+		Resources.UnloadUnusedAssets();
+	}
+	
+	/// <summary>
+	/// Destroys the scatter parent with the combined meshes of its scatter objects.
+	/// </summary>
+	void DestroyScatter()
+	{
 		if( scatterParent != null )
 		{
 			MeshFilter[] filters = scatterParent.GetComponentsInChildren<MeshFilter>();
@@ -121,15 +138,6 @@ public class LPPTerrain : MonoBehaviour
 			
 			DestroyImmediate( scatterParent.gameObject );
 		}
-		
-		if( water != null )
-		{
-			DestroyImmediate( water.GetComponent<MeshFilter>().sharedMesh );
-			DestroyImmediate( water.gameObject );
-			water = null;
-		}
-		
-		Resources.UnloadUnusedAssets();
 	}
 	
 	public void GenerateTerrain()
@@ -420,12 +428,7 @@ public class LPPTerrain : MonoBehaviour
 	void SpawnScatterMesh( Mesh mesh )
 	{
 		//clear the old ones, with their combined meshes
-		if( scatterParent != null )
-		{
-			foreach( MeshFilter filter in scatterParent.GetComponentsInChildren<MeshFilter>() )
-				DestroyImmediate( filter.sharedMesh );
-			DestroyImmediate( scatterParent.gameObject );
-		}
+		DestroyScatter();
 		
 		if( scatter == null )
 			scatter = new List<Transform>();
